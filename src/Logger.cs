@@ -31,14 +31,14 @@ namespace ManagedSteamWrapper
 
 				LogFileName = filename;
 				
-				// Replays the cached messages in their original order. Log can cache again if the
-				// new file still cannot be opened.
+				// Replays the cached messages in their original order. Log caches them again, in a
+				// new list, if the new file still cannot be opened.
 				if (PendingLogWrites != null && PendingLogWrites.Count > 0) {
-					for (Int32 i = 0; i < PendingLogWrites.Count; ++i) {
-						Logger.Log (PendingLogWrites[i]);
-					}
-					PendingLogWrites.Clear ();
+					List<String> pendingLogWrites = PendingLogWrites;
 					PendingLogWrites = null;
+					for (Int32 i = 0; i < pendingLogWrites.Count; ++i) {
+						Logger.Log (pendingLogWrites[i]);
+					}
 				}	
 			}
 		}
@@ -102,9 +102,9 @@ namespace ManagedSteamWrapper
 				String basename = Path.GetFileNameWithoutExtension (filename);
 				String extension = Path.GetExtension (filename);
 				// Example: app.log last written 2024-03-05 07:08:09 becomes
-				// app-old-2024.03.05-07.08.09.log in the current directory, not the log's own
-				// folder.
-				String movedPath = String.Format ("{0}-old-{1:0000}.{2:00}.{3:00}-{4:00}.{5:00}.{6:00}{7}", basename, dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, extension);
+				// app-old-2024.03.05-07.08.09.log in the log's own folder, where DeleteOldLogs
+				// looks for it.
+				String movedPath = Path.Combine (Path.GetDirectoryName (filename), String.Format ("{0}-old-{1:0000}.{2:00}.{3:00}-{4:00}.{5:00}.{6:00}{7}", basename, dt.Year, dt.Month, dt.Day, dt.Hour, dt.Minute, dt.Second, extension));
 				try {
 					File.Move (filename, movedPath);
 				} catch (System.Exception e) {

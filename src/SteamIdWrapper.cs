@@ -51,6 +51,16 @@ namespace ManagedSteamWrapper
 			Id = null;
 		}
 
+		/// <summary>
+		/// Frees any id already held, then holds a copy of id that this wrapper owns.
+		/// </summary>
+		public void SetID(CSteamID id)
+		{
+			Cleanup();
+			Id = (CSteamID*)Marshal.AllocHGlobal(sizeof(CSteamID));
+			*Id = id;
+		}
+
 		~SteamIdWrapper()
 		{
 			Dispose(false);
