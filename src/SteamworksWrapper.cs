@@ -71,6 +71,41 @@ namespace ManagedSteamWrapper
 			this.AchievementIdList = AchievementIdList;
 		}
 
+		/// <summary>
+		/// Connects to the platform, hands the native bridge our callbacks and starts pumping them.
+		/// </summary>
+		[return : MarshalAs(UnmanagedType.U1)]
+		public Boolean InitSteam(UInt32 appId)
+		{
+			if (NativeMethods.SteamAPI_RestartAppIfNecessary(appId)) {
+				bNeedsRestart = true;
+				return false;
+			}
+			if (!NativeMethods.SteamAPI_Init()) {
+				return false;
+			}
+			bIsConnected = true;
+
+			unsafe {
+				InternalStatsReceivedDelegate statsDelegate = new InternalStatsReceivedDelegate(this.StatsReceived);
+				InternalLobbyListReceivedDelegate lobbyListDelegate = new InternalLobbyListReceivedDelegate(this.LobbyListReceived);
+				InternalAchievementIconReceivedDelegate achievementIconDelegate = new InternalAchievementIconReceivedDelegate(this.AchievementIconReceived);
+				statsGcHandle = GCHandle.Alloc(statsDelegate);
+				lobbyListGcHandle = GCHandle.Alloc(lobbyListDelegate);
+				achievementIconGcHandle = GCHandle.Alloc(achievementIconDelegate);
+
+				callbackBridge = (CallbackBridge*)Marshal.AllocHGlobal(sizeof(CallbackBridge));
+				callbackBridge->StatsReceived = Marshal.GetFunctionPointerForDelegate(statsDelegate);
+				callbackBridge->LobbyListReceived = Marshal.GetFunctionPointerForDelegate(lobbyListDelegate);
+				callbackBridge->AchievementIconReceived = Marshal.GetFunctionPointerForDelegate(achievementIconDelegate);
+				NativeMethods.CreateCallbackBridge(callbackBridge);
+			}
+
+			steamCallbackPumper = new SteamCallbackPumper();
+			callbackTimer = new System.Threading.Timer(new TimerCallback(steamCallbackPumper.RunCallbacks), callbackTimerState, 0, 100);
+			return true;
+		}
+
 		~SteamWrapper()
 		{
 			Dispose(false);
@@ -97,13 +132,14 @@ namespace ManagedSteamWrapper
 					achievementIconGcHandle.Free ();
 				}
 
-				// callbackBridge is not set to null afterwards, so running this twice would free
-				// the same bridge twice.
+				// callbackBridge is set to null afterwards, so running this twice does not free the
+				// same bridge twice.
 				CallbackBridge* callbackBridgeCopy = callbackBridge;
 				if (callbackBridgeCopy != null) {
 					CallbackBridge* cb = callbackBridgeCopy;
 					NativeMethods.DestroyCallbackBridge(cb);
 					NativeMethods.Delete(cb);
+					callbackBridge = null;
 				}
 	
 				// Runs last, after the bridge is gone, so no callback can arrive after the API
@@ -188,6 +224,54 @@ namespace ManagedSteamWrapper
 			return bNeedsRestart;
 		}
 		
+		public StatRequestResult RequestStats()
+		{
+			if (!bIsConnected) {
+				return StatRequestResult.NoSteam;
+			}
+			IntPtr user = NativeMethods.SteamAPI_SteamUser_v023();
+			IntPtr userStats = NativeMethods.SteamAPI_SteamUserStats_v012();
+			if (user == IntPtr.Zero || userStats == IntPtr.Zero) {
+				return StatRequestResult.InternalFailure;
+			}
+			if (!NativeMethods.SteamAPI_ISteamUser_BLoggedOn(user)) {
+				return StatRequestResult.NotLoggedOn;
+			}
+			// StatsDelegates fires when the stats arrive through the callback.
+			if (!NativeMethods.SteamAPI_ISteamUserStats_RequestCurrentStats(userStats)) {
+				return StatRequestResult.RequestFailed;
+			}
+			return StatRequestResult.Successful;
+		}
+
+		/// <summary>
+		/// An id Steam does not know is skipped when the ids come from the list, and ends the list
+		/// when they come from the format string (199 is only a cap).
+		/// </summary>
+		unsafe public List<AchievementDetails> GetAchievements()
+		{
+			if (!bIsConnected) {
+				throw new NotConnectedToSteamException("GetAchievements needs a connection to Steam.");
+			}
+			IntPtr userStats = NativeMethods.SteamAPI_SteamUserStats_v012();
+			List<AchievementDetails> achievements = new List<AchievementDetails>();
+			for (Int32 i = 1; i <= GetAchievementCount(); ++i) {
+				String id = GetAchievementIdFromNumber(i);
+				Boolean bUnlocked;
+				if (!NativeMethods.SteamAPI_ISteamUserStats_GetAchievement(userStats, id, out bUnlocked)) {
+					if (UseAchievementList()) {
+						continue;
+					}
+					break;
+				}
+				String name = GetUTF8String(NativeMethods.SteamAPI_ISteamUserStats_GetAchievementDisplayAttribute(userStats, id, "name"));
+				String description = GetUTF8String(NativeMethods.SteamAPI_ISteamUserStats_GetAchievementDisplayAttribute(userStats, id, "desc"));
+				String hidden = GetUTF8String(NativeMethods.SteamAPI_ISteamUserStats_GetAchievementDisplayAttribute(userStats, id, "hidden"));
+				achievements.Add(new AchievementDetails(i, id, name, description, bUnlocked, hidden == "1"));
+			}
+			return achievements;
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		private Boolean UseAchievementList()
 		{
@@ -215,6 +299,20 @@ namespace ManagedSteamWrapper
 			// AchievementIdString is a String.Format pattern. For example, "ACH_{0}" with 5 gives
 			// "ACH_5".
 			return String.Format(AchievementIdString, AchievementIdNumber);
+		}
+
+		private void StatsReceived(Boolean bSuccess)
+		{
+			if (StatsDelegates != null) {
+				StatsDelegates(bSuccess);
+			}
+		}
+
+		private void LobbyListReceived(Int32 NumMatchingLobbies)
+		{
+			if (LobbyListDelegates != null) {
+				LobbyListDelegates(NumMatchingLobbies);
+			}
 		}
 
 		unsafe private void AchievementIconReceived(SByte* achId, Int32 iconId)

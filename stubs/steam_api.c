@@ -52,7 +52,7 @@ static unsigned int find_app_id(void)
 static void post(int kind, int value, const char *name)
 {
 	pthread_mutex_lock(&lock);
-	if (queued < MAX_CALLBACKS) {
+	if (initialised && queued < MAX_CALLBACKS) {
 		callback *c = &queue[queued++];
 		c->kind = kind;
 		c->value = value;
