@@ -24,9 +24,10 @@ namespace ManagedSteamWrapper
 				if (LogFileName != null) {
 					Logger.Log ("Requested log file rename from " + LogFileName + " to " + filename + ". Shutting down and setting new log file...");
 					Shutdown ();	
+					LogFileName = null;
 				}
-				// Runs before LogFileName is set, so a failure message logged from here is cached
-				// instead of written into the file being moved away.
+				// Runs while LogFileName is null, so a failure message logged from here is cached
+				// instead of reopening the old file or writing into the file being moved away.
 				CheckForExistingLogFile (filename);
 
 				LogFileName = filename;

@@ -56,6 +56,10 @@ namespace ManagedSteamWrapper.Tests
 			String dir = NewFolder();
 			String firstPath = Path.Combine(dir, "first.log");
 			String secondPath = Path.Combine(dir, "second.log");
+			// second.log exists and can't be moved aside, because its old-log name is taken.
+			File.WriteAllText(secondPath, "previous run");
+			File.SetLastWriteTime(secondPath, new DateTime(2024, 3, 5, 7, 8, 9));
+			File.WriteAllText(Path.Combine(dir, "second-old-2024.03.05-07.08.09.log"), "taken");
 			Logger.SetLogFileName(firstPath);
 			Logger.Log("one");
 			Logger.SetLogFileName(secondPath);
@@ -65,7 +69,9 @@ namespace ManagedSteamWrapper.Tests
 			Assert.Contains("one", first);
 			Assert.Contains("Shutting down cleanly.", first);
 			Assert.DoesNotContain("two", first);
-			Assert.Contains("two", File.ReadAllText(secondPath));
+			String second = File.ReadAllText(secondPath);
+			Assert.Contains("Could not move old log file", second);
+			Assert.Contains("two", second);
 		}
 	}
 }
