@@ -115,9 +115,8 @@ namespace ManagedSteamWrapper
 		{
 			unsafe {
 				//Dispose timer
-				System.Threading.Timer timer = callbackTimer;
-				if (timer != null) {
-					timer.Dispose ();
+				if (callbackTimer != null) {
+					callbackTimer.Dispose ();
 				}
 	
 				if (statsGcHandle.IsAllocated) {
@@ -134,11 +133,9 @@ namespace ManagedSteamWrapper
 
 				// callbackBridge is set to null afterwards, so running this twice does not free the
 				// same bridge twice.
-				CallbackBridge* callbackBridgeCopy = callbackBridge;
-				if (callbackBridgeCopy != null) {
-					CallbackBridge* cb = callbackBridgeCopy;
-					NativeMethods.DestroyCallbackBridge(cb);
-					NativeMethods.Delete(cb);
+				if (callbackBridge != null) {
+					NativeMethods.DestroyCallbackBridge(callbackBridge);
+					NativeMethods.Delete(callbackBridge);
 					callbackBridge = null;
 				}
 	
@@ -151,11 +148,9 @@ namespace ManagedSteamWrapper
 		private void Cleanup()
 		{
 			unsafe {
-				CallbackBridge* callbackBridgeCopy = callbackBridge;
-				if (callbackBridgeCopy != null) {
-					CallbackBridge* cb = callbackBridgeCopy;
-					NativeMethods.DestroyCallbackBridge(cb);
-					NativeMethods.Delete(cb);
+				if (callbackBridge != null) {
+					NativeMethods.DestroyCallbackBridge(callbackBridge);
+					NativeMethods.Delete(callbackBridge);
 				}
 			}
 		}
@@ -168,15 +163,11 @@ namespace ManagedSteamWrapper
 
 					// The timer is stopped before the pumper so no tick runs callbacks during or
 					// after the API shutdown.
-					System.Threading.Timer timer = callbackTimer;
-					if (timer != null) {
-						timer.Dispose ();	
+					if (callbackTimer != null) {
+						callbackTimer.Dispose ();	
 					}
 					
-					IDisposable id = steamCallbackPumper;
-					if (id != null) {
-						id.Dispose ();	
-					}
+					steamCallbackPumper.Dispose ();	
 					steamCallbackPumper = null;
 				}
 				
@@ -350,5 +341,5 @@ namespace ManagedSteamWrapper
 			System.GC.SuppressFinalize(this);
 		}
 
-	};
+	}
 } /* End of namespace ManagedSteamWrapper */
