@@ -64,15 +64,14 @@ namespace ManagedSteamWrapper
 					if (PendingLogWrites == null) {
 						PendingLogWrites = new List<String> ();	
 					}
-					String now = DateTime.Now.ToShortDateString () + " " + DateTime.Now.ToLongTimeString ();
-					Console.WriteLine ("[{0}] Asked to log something without having a valid log file to write to, so caching the message. Message: {1}", now, str);
+					Console.WriteLine ("[{0}] Asked to log something without having a valid log file to write to, so caching the message. Message: {1}", GetNowString (), str);
 					PendingLogWrites.Add (str);
 				}
 			}
 			
 			if (LogStream != null) {
-				Console.WriteLine ("[{0}] Log: {1}", DateTime.Now.ToShortDateString () + " " + DateTime.Now.ToLongTimeString (), str);
-				LogStream.WriteLine (String.Format ("[{0}] {1}", DateTime.Now.ToShortDateString () + " " + DateTime.Now.ToLongTimeString (), str));
+				Console.WriteLine ("[{0}] Log: {1}", GetNowString (), str);
+				LogStream.WriteLine (String.Format ("[{0}] {1}", GetNowString (), str));
 			}
 		}
 		
