@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Collections.Generic;
-using System.Security;
 
 namespace ManagedSteamWrapper
 {
