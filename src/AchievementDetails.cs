@@ -123,7 +123,7 @@ namespace ManagedSteamWrapper
 		/// <summary>
 		/// Reports the change as "Image", whatever property of the image changed.
 		/// </summary>
-		public void OnImageChanged (Object sender, PropertyChangedEventArgs EventArgs) {
+		public void OnImageChanged (Object sender, PropertyChangedEventArgs e) {
 			this.raise_PropertyChanged(this, new PropertyChangedEventArgs("Image"));
 		}
 	}
